@@ -8,7 +8,7 @@ using AForge.Imaging;
 
 namespace Otamangle.Filters
 {
-    public class BorderRemoveFilter : IFilter
+    public class BorderRemoveFilter : Interfaces.IFilter
     {
         #region IFilter Members
 
