@@ -1,6 +1,13 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using Xunit;
+
+// Windows Forms under Mono draws through libraries that are not safe to use from two tests at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Otamangle.Tests
 {
@@ -36,6 +43,46 @@ namespace Otamangle.Tests
         public static T Find<T>(this Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];
+        }
+
+        // Drops the paths on the page list, as the desktop does.
+        public static DragEventArgs Drop(this MainForm form, params string[] paths)
+        {
+            var list = form.Find<ListBox>("lstDragTarget");
+            var e = new DragEventArgs(new DataObject(DataFormats.FileDrop, paths), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            Raise(list, "OnDragEnter", e);
+            Raise(list, "OnDragDrop", e);
+            return e;
+        }
+
+        private static void Raise(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+        }
+
+        public static string[] Texts(this ListBox list)
+        {
+            return list.Items.Cast<object>().Select(i => i.ToString()).ToArray();
+        }
+
+        // Waits on another thread for the next message box, closes it and gives its text.
+        public static Task<string> CloseNextMessageBox()
+        {
+            return Task.Run(() =>
+            {
+                for (var i = 0; i < 600; i++)
+                {
+                    var box = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                    if (box != null)
+                    {
+                        var text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                        box.BeginInvoke(new Action(box.Close));
+                        return text;
+                    }
+                    Thread.Sleep(50);
+                }
+                return null;
+            });
         }
     }
 }
