@@ -129,21 +129,21 @@ namespace AForge.Imaging.Filters
 		internal static void Sample(byte[] source, int width, int height, int channels, double x, double y, byte[] target, int offset)
 		{
 			int ix = (int) Math.Floor(x), iy = (int) Math.Floor(y);
-			for (var c = 0; c < channels; c++)
+			var sums = new double[channels];
+			for (var m = -1; m <= 2; m++)
 			{
-				double sum = 0;
-				for (var m = -1; m <= 2; m++)
+				var row = Math.Min(height - 1, Math.Max(0, iy + m));
+				var wy = Kernel(iy + m - y);
+				for (var n = -1; n <= 2; n++)
 				{
-					var row = Math.Min(height - 1, Math.Max(0, iy + m));
-					var wy = Kernel(iy + m - y);
-					for (var n = -1; n <= 2; n++)
-					{
-						var col = Math.Min(width - 1, Math.Max(0, ix + n));
-						sum += wy * Kernel(ix + n - x) * source[(row * width + col) * channels + c];
-					}
+					var col = Math.Min(width - 1, Math.Max(0, ix + n));
+					var w = wy * Kernel(ix + n - x);
+					for (var c = 0; c < channels; c++)
+						sums[c] += w * source[(row * width + col) * channels + c];
 				}
-				target[offset + c] = (byte) Math.Max(0, Math.Min(255, Math.Round(sum)));
 			}
+			for (var c = 0; c < channels; c++)
+				target[offset + c] = (byte) Math.Max(0, Math.Min(255, Math.Round(sums[c])));
 		}
 	}
 

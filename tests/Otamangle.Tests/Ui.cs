@@ -70,19 +70,55 @@ namespace Otamangle.Tests
         {
             return Task.Run(() =>
             {
-                for (var i = 0; i < 600; i++)
-                {
-                    var box = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
-                    if (box != null)
-                    {
-                        var text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                        box.BeginInvoke(new Action(box.Close));
-                        return text;
-                    }
-                    Thread.Sleep(50);
-                }
-                return null;
+                var box = NextForm("MessageBoxForm");
+                var text = (string)Field(box, "msgbox_text");
+                box.BeginInvoke(new Action(box.Close));
+                return text;
             });
+        }
+
+        // Waits on another thread for the next folder dialog, chooses the folder in it and clicks OK.
+        public static Task ChooseInNextFolderDialog(string folder)
+        {
+            return Task.Run(() =>
+            {
+                var dialog = Field(NextForm("DialogForm"), "owner");
+                var tree = Field(dialog, "folderBrowserTreeView");
+                var ok = (Button)Field(dialog, "okButton");
+                ok.Invoke(new Action(() =>
+                {
+                    tree.GetType().GetProperty("SelectedPath").SetValue(tree, folder);
+                    ok.PerformClick();
+                }));
+            });
+        }
+
+        private static Form NextForm(string typeName)
+        {
+            for (var i = 0; i < 600; i++)
+            {
+                var form = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(f => f.GetType().Name == typeName && f.Visible);
+                if (form != null)
+                    return form;
+                Thread.Sleep(50);
+            }
+            throw new TimeoutException(typeName + " did not open");
+        }
+
+        private static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        // Lets the form handle its messages until the condition holds.
+        public static void PumpUntil(Func<bool> condition)
+        {
+            for (var i = 0; i < 1200 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.True(condition());
         }
     }
 }
