@@ -115,10 +115,7 @@ namespace Otamangle.Tests
             var folder = PageTree();
             Ui.Run(form =>
             {
-                form.Drop(Path.Combine(folder, "a.png"));
-                form.Find<TextBox>("txtBookName").Text = "Volume 1";
-                form.Find<Button>("cmdBookCreate").PerformClick();
-                form.Find<TabControl>("tabContainer").SelectedIndex = 1;
+                form.CreateBook("Volume 1", Path.Combine(folder, "a.png"));
 
                 form.Find<Button>("cmdClearBooks").PerformClick();
 

@@ -11,16 +11,13 @@ namespace Otamangle.Tests
     public class ConvertTests
     {
         // A book of a portrait page with a white margin and a landscape page, on the Convert tab.
-        private static void CreateBook(MainForm form, string name)
+        private static void CreateTwoPageBook(MainForm form, string name)
         {
             var folder = Path.Combine(TestData.NewFolder(), "pages");
             Directory.CreateDirectory(folder);
             File.WriteAllBytes(Path.Combine(folder, "1.png"), TestData.Png(300, 400, new Rectangle(30, 40, 240, 320)));
             File.WriteAllBytes(Path.Combine(folder, "2.png"), TestData.Png(300, 200, new Rectangle(0, 0, 300, 200)));
-            form.Drop(folder);
-            form.Find<TextBox>("txtBookName").Text = name;
-            form.Find<Button>("cmdBookCreate").PerformClick();
-            form.Find<TabControl>("tabContainer").SelectedIndex = 1;
+            form.CreateBook(name, folder);
         }
 
         private static void Convert(MainForm form)
@@ -57,7 +54,7 @@ namespace Otamangle.Tests
             var destination = TestData.NewFolder();
             Ui.Run(form =>
             {
-                CreateBook(form, "Volume 1");
+                CreateTwoPageBook(form, "Volume 1");
                 form.Find<TextBox>("txtDestination").Text = destination;
 
                 Convert(form);
@@ -93,7 +90,7 @@ namespace Otamangle.Tests
                 form.Find<CheckBox>("chkBorderRemove").Checked = false;
                 form.Find<CheckBox>("chkReduce").Checked = false;
                 form.Find<RadioButton>("radNoChange").Checked = true;
-                CreateBook(form, "Volume 1");
+                CreateTwoPageBook(form, "Volume 1");
                 form.Find<TextBox>("txtDestination").Text = destination;
 
                 Convert(form);
@@ -129,11 +126,7 @@ namespace Otamangle.Tests
 
                 var folder = TestData.NewFolder();
                 File.WriteAllText(Path.Combine(folder, "broken.png"), "not a picture");
-                tabs.SelectedIndex = 0;
-                form.Drop(folder);
-                form.Find<TextBox>("txtBookName").Text = "Volume 1";
-                form.Find<Button>("cmdBookCreate").PerformClick();
-                tabs.SelectedIndex = 1;
+                form.CreateBook("Volume 1", folder);
                 message = Ui.CloseNextMessageBox();
                 Convert(form);
                 Ui.PumpUntil(() => message.IsCompleted);

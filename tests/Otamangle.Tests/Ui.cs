@@ -55,6 +55,17 @@ namespace Otamangle.Tests
             return e;
         }
 
+        // Drops the paths on the page list and creates a book of them, leaving the Convert tab shown.
+        public static void CreateBook(this MainForm form, string name, params string[] paths)
+        {
+            var tabs = form.Find<TabControl>("tabContainer");
+            tabs.SelectedIndex = 0;
+            form.Drop(paths);
+            form.Find<TextBox>("txtBookName").Text = name;
+            form.Find<Button>("cmdBookCreate").PerformClick();
+            tabs.SelectedIndex = 1;
+        }
+
         private static void Raise(Control control, string method, EventArgs e)
         {
             typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
