@@ -17,5 +17,10 @@ namespace Otamangle
                 action(@this);
             }
         }
+
+        public static TResult InvokeEx<T, TResult>(this T @this, Func<T, TResult> func) where T : ISynchronizeInvoke
+        {
+            return @this.InvokeRequired ? (TResult)@this.Invoke(func, new object[] { @this }) : func(@this);
+        }
     }
 }

@@ -602,14 +602,14 @@ namespace Otamangle
             {
                 #region Validation
 
-                if (txtDestination.Text == string.Empty)
+                if (this.InvokeEx(f => f.txtDestination.Text) == string.Empty)
                 {
                     ShowError("Please specify the destination folder for the converted images");
                     this.InvokeEx(f => f.tabContainer.Enabled = true);
                     return;
                 }
 
-                if (lstBooks.Items.Count == 0)
+                if (this.InvokeEx(f => f.lstBooks.Items.Count) == 0)
                 {
                     ShowError("Please create at least one book");
                     this.InvokeEx(f => f.tabContainer.Enabled = true);
@@ -637,22 +637,22 @@ namespace Otamangle
                 var filters = new List<IFilter>();
                 filters.Add(new PixelFormatFilter(PixelFormat.Format24bppRgb));
 
-                if (chkGrayscale.Checked)
+                if (this.InvokeEx(f => f.chkGrayscale.Checked))
                     filters.Add(new Otamangle.Filters.GrayscaleFilter());
 
-                if (chkBorderRemove.Checked)
+                if (this.InvokeEx(f => f.chkBorderRemove.Checked))
                     filters.Add(new BorderRemoveFilter());
 
-                if (radRotate.Checked)
+                if (this.InvokeEx(f => f.radRotate.Checked))
                     filters.Add(new RotateFilter());
 
-                if (radSplit.Checked)
+                if (this.InvokeEx(f => f.radSplit.Checked))
                     filters.Add(new SplitFilter(device));
 
-                if (chkResize.Checked)
+                if (this.InvokeEx(f => f.chkResize.Checked))
                     filters.Add(new ResizeFilter(device));
 
-                if (chkReduce.Checked)
+                if (this.InvokeEx(f => f.chkReduce.Checked))
                     filters.Add(new ColorReduceFilter(device));
 
                 #endregion
@@ -660,7 +660,7 @@ namespace Otamangle
                 #region Combine books into a single collection
 
                 var books = new List<Book>();
-                foreach (Book book in lstBooks.Items)
+                foreach (Book book in this.InvokeEx(f => f.lstBooks.Items.Cast<Book>().ToArray()))
                     books.Add(book);
 
                 #endregion
@@ -673,7 +673,7 @@ namespace Otamangle
                 foreach (var book in books)
                 {
                     var log = new List<string>();
-                    device.SetDestination(txtDestination.Text, book.Name);
+                    device.SetDestination(this.InvokeEx(f => f.txtDestination.Text), book.Name);
 
                     var nameLength = book.Items.Max(b => b.ToString().Length);
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -33,6 +34,23 @@ namespace Otamangle.Tests
 
                 Assert.Equal(DragDropEffects.All, drop.Effect);
                 Assert.Equal(new[] { "folder/a.png", "d.zip/z1.gif", "d.zip/z2.png", "sub/f.jpeg" }, form.Find<ListBox>("lstDragTarget").Texts());
+
+                // A page in the root folder, and one in a folder just below it.
+                var name = Guid.NewGuid().ToString("N") + ".png";
+                var pages = new[] { "/" + name, "/tmp/" + name };
+                try
+                {
+                    foreach (var page in pages)
+                        File.WriteAllBytes(page, TestData.Png(2, 2));
+                    form.Find<Button>("cmdClearFiles").PerformClick();
+                    form.Drop(pages);
+                    Assert.Equal(new[] { "/" + name, "tmp/" + name }, form.Find<ListBox>("lstDragTarget").Texts());
+                }
+                finally
+                {
+                    foreach (var page in pages)
+                        File.Delete(page);
+                }
             });
         }
 

@@ -46,7 +46,7 @@ namespace Otamangle.Model
                     items.AddRange(GetRarItems(tempFolder, fileOrFolder));
 
                 if (IsImage(fileOrFolder))
-                    items.Add(new ImageSourceItem(tempFolder, System.IO.Path.GetDirectoryName(fileOrFolder), System.IO.Path.GetFileName(fileOrFolder), new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(fileOrFolder)).Parent.FullName));
+                    items.Add(new ImageSourceItem(tempFolder, System.IO.Path.GetDirectoryName(fileOrFolder), System.IO.Path.GetFileName(fileOrFolder), new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(fileOrFolder)).Parent?.FullName ?? System.IO.Path.GetDirectoryName(fileOrFolder)));
             }
 
             return items.ToArray();

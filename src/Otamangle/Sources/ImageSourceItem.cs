@@ -33,7 +33,7 @@ namespace Otamangle.Sources
 
         public override string ToString()
         {
-            return _folder.Substring(_rootFolder.Length + 1) + "/" + _file;
+            return _folder.Substring(_rootFolder.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + "/" + _file;
         }
 
         public string GetImage()
