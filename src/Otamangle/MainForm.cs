@@ -42,14 +42,14 @@ namespace Otamangle
         private Button cmdClearFiles;
         private GroupBox grpBookData;
         private GroupBox grpBookActions;
-        private GroupBox groupBox3;
+        private GroupBox grpBooks;
         private Button cmdClearBooks;
         private GroupBox grpOutput;
         private GroupBox grpConvertActions;
         private GroupBox grpOptions;
         private GroupBox grpDeviceOptions;
         private ComboBox cmbDevices;
-        private Label label1;
+        private Label lblDevices;
         private RadioButton radSplit;
         private RadioButton radRotate;
         private RadioButton radNoChange;
@@ -94,7 +94,7 @@ namespace Otamangle
             this.tabConvert = new TabPage();
             this.grpConvertActions = new GroupBox();
             this.cmdClearBooks = new Button();
-            this.groupBox3 = new GroupBox();
+            this.grpBooks = new GroupBox();
             this.lstBooks = new ListBox();
             this.grpOutput = new GroupBox();
             this.lblDestination = new Label();
@@ -103,7 +103,7 @@ namespace Otamangle
             this.tabOptions = new TabPage();
             this.grpDeviceOptions = new GroupBox();
             this.cmbDevices = new ComboBox();
-            this.label1 = new Label();
+            this.lblDevices = new Label();
             this.grpOptions = new GroupBox();
             this.radSplit = new RadioButton();
             this.radRotate = new RadioButton();
@@ -115,7 +115,7 @@ namespace Otamangle
             this.grpBookData.SuspendLayout();
             this.tabConvert.SuspendLayout();
             this.grpConvertActions.SuspendLayout();
-            this.groupBox3.SuspendLayout();
+            this.grpBooks.SuspendLayout();
             this.grpOutput.SuspendLayout();
             this.tabOptions.SuspendLayout();
             this.grpDeviceOptions.SuspendLayout();
@@ -303,7 +303,7 @@ namespace Otamangle
             // tabConvert
             // 
             this.tabConvert.Controls.Add(this.grpConvertActions);
-            this.tabConvert.Controls.Add(this.groupBox3);
+            this.tabConvert.Controls.Add(this.grpBooks);
             this.tabConvert.Controls.Add(this.grpOutput);
             this.tabConvert.Location = new Point(4, 22);
             this.tabConvert.Name = "tabConvert";
@@ -335,15 +335,15 @@ namespace Otamangle
             this.cmdClearBooks.UseVisualStyleBackColor = true;
             this.cmdClearBooks.Click += new EventHandler(this.cmdClearBooks_Click);
             // 
-            // groupBox3
+            // grpBooks
             // 
-            this.groupBox3.Controls.Add(this.lstBooks);
-            this.groupBox3.Location = new Point(6, 65);
-            this.groupBox3.Name = "groupBox3";
-            this.groupBox3.Size = new Size(575, 400);
-            this.groupBox3.TabIndex = 16;
-            this.groupBox3.TabStop = false;
-            this.groupBox3.Text = "Books:";
+            this.grpBooks.Controls.Add(this.lstBooks);
+            this.grpBooks.Location = new Point(6, 65);
+            this.grpBooks.Name = "grpBooks";
+            this.grpBooks.Size = new Size(575, 400);
+            this.grpBooks.TabIndex = 16;
+            this.grpBooks.TabStop = false;
+            this.grpBooks.Text = "Books:";
             // 
             // lstBooks
             // 
@@ -407,7 +407,7 @@ namespace Otamangle
             // grpDeviceOptions
             // 
             this.grpDeviceOptions.Controls.Add(this.cmbDevices);
-            this.grpDeviceOptions.Controls.Add(this.label1);
+            this.grpDeviceOptions.Controls.Add(this.lblDevices);
             this.grpDeviceOptions.Location = new Point(9, 158);
             this.grpDeviceOptions.Name = "grpDeviceOptions";
             this.grpDeviceOptions.Size = new Size(575, 56);
@@ -424,14 +424,14 @@ namespace Otamangle
             this.cmbDevices.TabIndex = 15;
             this.cmbDevices.SelectedIndexChanged += new EventHandler(this.cmbDevices_SelectedIndexChanged);
             // 
-            // label1
+            // lblDevices
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new Point(6, 24);
-            this.label1.Name = "label1";
-            this.label1.Size = new Size(78, 13);
-            this.label1.TabIndex = 14;
-            this.label1.Text = "Target Device:";
+            this.lblDevices.AutoSize = true;
+            this.lblDevices.Location = new Point(6, 24);
+            this.lblDevices.Name = "lblDevices";
+            this.lblDevices.Size = new Size(78, 13);
+            this.lblDevices.TabIndex = 14;
+            this.lblDevices.Text = "Target Device:";
             // 
             // grpOptions
             // 
@@ -499,7 +499,7 @@ namespace Otamangle
             this.grpBookData.PerformLayout();
             this.tabConvert.ResumeLayout(false);
             this.grpConvertActions.ResumeLayout(false);
-            this.groupBox3.ResumeLayout(false);
+            this.grpBooks.ResumeLayout(false);
             this.grpOutput.ResumeLayout(false);
             this.grpOutput.PerformLayout();
             this.tabOptions.ResumeLayout(false);
