@@ -17,8 +17,8 @@ namespace Otamangle.Filters
 
         protected override AForge.Imaging.Filters.IFilter GetFilter(Bitmap source)
         {
-            double sourceRatio = (double)source.Width / (double)source.Height;
-            double deviceRatio = (double)_device.Width / (double)_device.Height;
+            double sourceRatio = (double)source.Width / source.Height;
+            double deviceRatio = (double)_device.Width / _device.Height;
             
             double width;
             double height;

@@ -20,7 +20,7 @@ namespace Otamangle.Filters
 
         public Bitmap[] Apply(Bitmap source)
         {
-            double sourceRatio = (double)source.Width / (double)source.Height;
+            double sourceRatio = (double)source.Width / source.Height;
             if (sourceRatio > 1)
             {
                 //widescreen.  split into pieces.
